@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Snap : MonoBehaviour {
+
+	[SerializeField] private PlayPazzleManager playManager;
+
+	void OnTriggerEnter(Collider other){
+	}
+
+}
