@@ -95,7 +95,7 @@ public partial class Host
 		var rows = new List<Beams> ();
 		for (int i = 0; i < 12; i++) {
 			var row = Node ("Beams" + i, poolObject.transform, 0, 0, false);
-			rows.Add (Add<Beams> (row, "id", i, "init", true, "speed", 5f, "delay", 0.6f, "beamPool", pool, "myTrans", row.transform));
+			rows.Add (Add<Beams> (row, "id", i, "init", true, "speed", 5f, "delay", 0.5f, "beamPool", pool, "myTrans", row.transform));
 			for (int j = 0; j < 3; j++) {
 				var b = Node ((3 * i + j).ToString (), row.transform, 0, 0, false);
 				var center = Renderer (Node ("center", b.transform), "center");
@@ -116,7 +116,7 @@ public partial class Host
 		}
 		Set (pool, "pazzleManager", play, "myTrans", poolObject.transform, "number", 1, "posiY", new[] { -0.3f, 0f, 0.3f },
 			"pooledObjectList", beams, "pooledObjectsList", rows, "pooledSmokeList", smokes,
-			"colors", Enumerable.Range (0, 6).Select (i => Art ("beam" + i)).ToArray (), "colorTypes", new[] { 3, 3, 4, 4, 4, 5, 5, 5, 6, 6 },
+			"colors", Enumerable.Range (0, 6).Select (i => Art ("beam" + i)).ToArray (), "colorTypes", new[] { 3, 4, 4, 4, 5, 5, 5, 6, 6, 6 },
 			"items", Enumerable.Range (0, 3).Select (i => Art ("item" + i)).ToArray ());
 		Set (play, "enemyBeams", pool);
 
@@ -128,8 +128,8 @@ public partial class Host
 			"player", player, "enemy", enemy, "party", party.transform, "bg1", Background (r, "bg1", 0.3f), "bg2", Background (r, "bg2", -0.6f),
 			"myAnime", gameStart, "audioBGM", Add<AudioSource> (gameObject), "audioSE", Add<AudioSource> (gameObject),
 			"aClipBGM", new[] { Clip ("home"), Clip ("game"), Clip ("result") }, "playAudio", GameManager.PlayAudio.stop,
-			"exp", new[] { 1100, 1500, 2000, 3000, 4500, 6000 }, "maxHp", new[] { 4f, 4.4f, 4.8f, 5.2f, 5.6f, 6f },
-			"stopTime", new[] { 3f, 3.5f, 4f, 4.5f, 5f, 6f }, "recovery", new[] { 1f, 1.2f, 1.4f, 1.6f, 1.8f, 2f },
+			"exp", new[] { 1100, 1500, 2000, 3000, 4500, 6000 }, "maxHp", new[] { 4f, 4.5f, 5f, 5.5f, 6f, 7f },
+			"stopTime", new[] { 3f, 3.5f, 4f, 4.5f, 5f, 6f }, "recovery", new[] { 1f, 1.25f, 1.5f, 1.75f, 2f, 2.5f },
 			"adfuri", Add<AdfurikunUtility> (Node ("Adfurikun", r)));
 		foreach (var se in new[] { "beamlineSE", "burstSE", "enemySE", "countSE", "cutInSE", "recoverySE", "timeStopSE" })
 			Set (game, se, Clip (se));

@@ -122,7 +122,14 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static int targetFrameRate;
-		public static string persistentDataPath = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), "puzzle");
+		static string dataPath = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), "puzzle");
+
+		// The folder exists whenever it is asked for, as on a device.
+		public static string persistentDataPath {
+			get => Directory.CreateDirectory (dataPath).FullName;
+			set => dataPath = value;
+		}
+
 		public static string streamingAssetsPath => Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
 	}
 
@@ -138,7 +145,6 @@ namespace UnityEngine
 
 		static void Save (Dictionary<string, int> prefs)
 		{
-			Directory.CreateDirectory (Application.persistentDataPath);
 			File.WriteAllLines (Path, prefs.Select (p => p.Key + "=" + p.Value));
 		}
 

@@ -1,6 +1,7 @@
-// Drives the host as a player would: a fresh save folder for each test, and drags aimed at beams
-// read off the printed screen.
+// Drives the host as a player would: a fresh save folder and log for each test, and drags aimed at
+// beams read off the printed screen.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -12,11 +13,13 @@ using Xunit;
 public abstract class Play
 {
 	protected readonly Host host;
+	protected readonly StringWriter log = new StringWriter ();
 	protected string screen;
 
 	protected Play ()
 	{
 		Application.persistentDataPath = Path.Combine (Path.GetTempPath (), "puzzle-tests", Guid.NewGuid ().ToString ());
+		Console.SetOut (log);
 		host = new Host ();
 	}
 
@@ -25,22 +28,53 @@ public abstract class Play
 		return screen = host.Command (command);
 	}
 
-	// Beams shown on the screen: index, tag and screen position.
-	protected (int index, string tag, string x, string y)[] Beams ()
+	// Runs frames until the screen shows text, a second at most per try.
+	protected void WaitFor (string text, int seconds = 60)
 	{
-		return Regex.Matches (screen, @"^(\d+) (\S+) \((-?\d+), (-?\d+)\)$", RegexOptions.Multiline)
-			.Select (m => (int.Parse (m.Groups [1].Value), m.Groups [2].Value, m.Groups [3].Value, m.Groups [4].Value)).ToArray ();
+		for (int i = 0; i < seconds * 10 && !Do ("wait 0.1").Contains (text); i++) {
+		}
+		Assert.Contains (text, screen);
 	}
 
-	// Waits until some tag has count beams shown and returns the drag across them.
-	protected string ChainOf (int count, Func<string, bool> tag = null)
+	protected T Field<T> (object target, string name)
 	{
-		for (int i = 0; i < 200; i++) {
-			var group = Beams ().Where (b => tag == null ? b.tag != "Items" : tag (b.tag)).GroupBy (b => b.tag).FirstOrDefault (g => g.Count () >= count);
+		return Host.GetField<T> (target, name);
+	}
+
+	// Beams shown on the screen: index, tag and screen position.
+	protected List<(int index, string tag, string at)> Beams ()
+	{
+		return Regex.Matches (screen, @"^(\d+) (\S+) \((-?\d+, -?\d+)\)$", RegexOptions.Multiline)
+			.Select (m => (int.Parse (m.Groups [1].Value), m.Groups [2].Value, m.Groups [3].Value.Replace (",", ""))).ToList ();
+	}
+
+	// Waits until count beams of one colour show and gives them.
+	protected List<(int index, string tag, string at)> ChainOf (int count)
+	{
+		for (int i = 0; i < 100; i++) {
+			var group = Beams ().Where (b => b.tag != "Items").GroupBy (b => b.tag).FirstOrDefault (g => g.Count () >= count);
 			if (group != null)
-				return "drag " + string.Join (" ", group.Take (count).Select (b => b.x + " " + b.y));
+				return group.Take (count).ToList ();
 			Do ("wait 0.1");
 		}
 		throw new Exception ("no chain of " + count + " on the screen:\n" + screen);
+	}
+
+	protected static string Drag (IEnumerable<(int index, string tag, string at)> beams)
+	{
+		return "drag " + string.Join (" ", beams.Select (b => b.at));
+	}
+
+	// A normal run whose first beam is an item, taken as item n in a chain with two beams.
+	protected void ChainItem (int n)
+	{
+		screen = host.Start ();
+		Host.Set (host.pool, "number", 64);
+		Do ("normal");
+		WaitFor ("Items");
+		var chain = ChainOf (2);
+		var item = Beams ().First (b => b.tag == "Items");
+		Field<List<EnemyBeam>> (host.pool, "pooledObjectList") [item.index].itemNum = n;
+		Do (Drag (chain.Prepend (item)));
 	}
 }
