@@ -34,8 +34,6 @@ namespace UnityEngine
 		public Vector3 normalized => magnitude > 0f ? this / magnitude : this;
 
 		public static float Distance (Vector3 a, Vector3 b) => (a - b).magnitude;
-
-		public override string ToString () => $"({x:0.00}, {y:0.00}, {z:0.00})";
 	}
 
 	public struct Quaternion

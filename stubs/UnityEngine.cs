@@ -355,7 +355,7 @@ namespace UnityEngine
 				}
 			Physics.Step ();
 			foreach (var b in Live ())
-				if (b.started)
+				if (b.started && b.live)
 					Send (b, "Update");
 			invokes.RemoveAll (i => i.owner.destroyed);
 			foreach (var i in invokes.ToList ())
@@ -370,7 +370,7 @@ namespace UnityEngine
 					Resume (r);
 			DG.Tweening.DOTween.Update (Time.deltaTime);
 			foreach (var b in Live ())
-				if (b.started)
+				if (b.started && b.live)
 					Send (b, "LateUpdate");
 			foreach (var r in routines.ToList ())
 				if (!r.dead && r.wait is WaitForEndOfFrame)

@@ -116,10 +116,7 @@ public class JobTests : Play
 	[Fact]
 	public void HitsLowerHPUntilGameOver ()
 	{
-		host.Start ();
-		Do ("normal");
-		Do ("wait 8");
-		Do (Drag (ChainOf (3)));
+		RunWithAChain ("normal");
 		for (int i = 0; i < 100 && PlayerHP == 4f; i++)
 			Do ("wait 0.05");
 		Assert.True (PlayerHP < 4f && PlayerHP % 0.5f == 0f);
@@ -181,10 +178,7 @@ public class JobTests : Play
 	public void ResultCountsScoreIntoPowerWithALevelUp ()
 	{
 		PlayerPrefs.SetInt ("PrefsMyPower", 1090);
-		host.Start ();
-		Do ("normal");
-		Do ("wait 8");
-		Do (Drag (ChainOf (3)));
+		RunWithAChain ("normal");
 		WaitFor ("sprite ok: button");
 		foreach (var line in new[] { "highScoreLabel: 30pt", "comboLabel: 3", "scoreLabel: 30pt", "BPLabel: 1100", "hpLabel: 100％ → 112.5％", "timeLabel: 3秒 → 3.5秒", "recoveryLabel: 25％ → 31.25％" })
 			Assert.Contains ("label " + line, screen);
@@ -200,10 +194,7 @@ public class JobTests : Play
 	[Fact]
 	public void RetryStartsTheSameModeAfreshAndTitleGoesBack ()
 	{
-		host.Start ();
-		Do ("endless");
-		Do ("wait 8");
-		Do (Drag (ChainOf (3)));
+		RunWithAChain ("endless");
 		WaitFor ("sprite retry: button");
 		Do ("retry");
 		Do ("wait 2");

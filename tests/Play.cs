@@ -65,6 +65,15 @@ public abstract class Play
 		return "drag " + string.Join (" ", beams.Select (b => b.at));
 	}
 
+	// A run in that mode, with a chain of three taken once the beams show.
+	protected void RunWithAChain (string mode)
+	{
+		host.Start ();
+		Do (mode);
+		Do ("wait 8");
+		Do (Drag (ChainOf (3)));
+	}
+
 	// A normal run whose first beam is an item, taken as item n in a chain with two beams.
 	protected void ChainItem (int n)
 	{

@@ -29,10 +29,7 @@ public class RuleTests : Play
 	public void LevelFiveStaysAndShowsNoNextLevel ()
 	{
 		PlayerPrefs.SetInt ("PrefsMyLevel", 5);
-		host.Start ();
-		Do ("normal");
-		Do ("wait 8");
-		Do (Drag (ChainOf (3)));
+		RunWithAChain ("normal");
 		WaitFor ("sprite retry: button");
 		Assert.Contains ("label remainBPLabel: 残り ∞", screen);
 		Assert.Contains ("sprite bar: gauge 1", screen);
