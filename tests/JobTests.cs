@@ -22,6 +22,7 @@ public class JobTests : Play
 		Assert.Equal (-1.3f, host.game.left, 3);
 		Assert.Equal (-1.5f, host.game.playerPosiX, 3);
 		Assert.Null (Field<GameObject> (host.game, "cPositions"));
+		Assert.Null (host.game.transform.parent.FindChild ("cPositions"));
 		Assert.Contains ("sprite normal: button", screen);
 		Assert.Equal ("home", Bgm.clip.name);
 		Assert.True (Bgm.isPlaying);
