@@ -6,9 +6,9 @@ using Xunit;
 
 public class JobTests : Play
 {
-	AudioSource Bgm => Field<AudioSource> (host.game, "audioBGM");
+	AudioSource Bgm => Host.GetField<AudioSource> (host.game, "audioBGM");
 
-	float PlayerHP => Field<float> (host.play, "playerHP");
+	float PlayerHP => Host.GetField<float> (host.play, "playerHP");
 
 	[Fact]
 	public void LaunchLoadsProgressAndShowsTheTitle ()
@@ -21,7 +21,7 @@ public class JobTests : Play
 		Assert.Equal ((2, 1600, 30, 500), (host.game.getMyLevel (), host.game.getMyPower (), host.game.getBestTime (), host.game.getHighScore ()));
 		Assert.Equal (-1.3f, host.game.left, 3);
 		Assert.Equal (-1.5f, host.game.playerPosiX, 3);
-		Assert.Null (Field<GameObject> (host.game, "cPositions"));
+		Assert.Null (Host.GetField<GameObject> (host.game, "cPositions"));
 		Assert.Null (host.game.transform.parent.FindChild ("cPositions"));
 		Assert.Contains ("sprite normal: button", screen);
 		Assert.Equal ("home", Bgm.clip.name);
@@ -35,7 +35,7 @@ public class JobTests : Play
 	{
 		host.Start ();
 		Do ("normal");
-		Assert.True (Field<Animation> (host.game, "myAnime").IsPlaying ("GameStart"));
+		Assert.True (Host.GetField<Animation> (host.game, "myAnime").IsPlaying ("GameStart"));
 		Do ("wait 2");
 		Assert.Contains ("label balloonLabel: 俺に構わず先に行け！\\n10秒稼ぐ", screen);
 		Assert.Contains ("label timeLabel: 00：10", screen);
@@ -146,7 +146,7 @@ public class JobTests : Play
 		Do ("wait 0.8");
 		Assert.Contains ("label timeLabel: 00：15", screen);
 		WaitFor ("00：14");
-		Assert.Equal ((1.1f, 4), (Time.timeScale, Field<int> (host.pool, "maxColor")));
+		Assert.Equal ((1.1f, 4), (Time.timeScale, Host.GetField<int> (host.pool, "maxColor")));
 		WaitFor ("game_clear", 600);
 		Assert.Equal (10, host.play.waveNum);
 		WaitFor ("sprite retry: button", 5);
@@ -187,7 +187,7 @@ public class JobTests : Play
 		WaitFor ("sprite retry: button", 3);
 		Assert.Contains ("label BPLabel: 1120", screen);
 		Assert.Contains ("label remainBPLabel: 残り380", screen);
-		Assert.Contains (Field<string[]> (host.result, "balloonText"), t => screen.Contains ("label balloonLabel: " + t));
+		Assert.Contains (Host.GetField<string[]> (host.result, "balloonText"), t => screen.Contains ("label balloonLabel: " + t));
 		Assert.Equal ((1, 1120, 30), (PlayerPrefs.GetInt ("PrefsMyLevel", 0), PlayerPrefs.GetInt ("PrefsMyPower", 0), PlayerPrefs.GetInt ("PrefsHighScore", 0)));
 		Assert.Contains ("interstitial shown", log.ToString ());
 	}

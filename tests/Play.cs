@@ -36,11 +36,6 @@ public abstract class Play
 		Assert.Contains (text, screen);
 	}
 
-	protected T Field<T> (object target, string name)
-	{
-		return Host.GetField<T> (target, name);
-	}
-
 	// Beams shown on the screen: index, tag and screen position.
 	protected List<(int index, string tag, string at)> Beams ()
 	{
@@ -83,7 +78,7 @@ public abstract class Play
 		WaitFor ("Items");
 		var chain = ChainOf (2);
 		var item = Beams ().First (b => b.tag == "Items");
-		Field<List<EnemyBeam>> (host.pool, "pooledObjectList") [item.index].itemNum = n;
+		Host.GetField<List<EnemyBeam>> (host.pool, "pooledObjectList") [item.index].itemNum = n;
 		Do (Drag (chain.Prepend (item)));
 	}
 }

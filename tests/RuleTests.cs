@@ -20,7 +20,7 @@ public class RuleTests : Play
 		Do (Drag (new[] { chain [0], other, chain [1] }));
 		Assert.Contains ("label scoreLabel: 0", screen);
 		Assert.DoesNotContain ("line Untagged", screen);
-		Assert.All (Field<System.Collections.Generic.List<EnemyBeam>> (host.pool, "pooledObjectList"), b => Assert.True (b.GetComponent<SphereCollider> ().enabled));
+		Assert.All (Host.GetField<System.Collections.Generic.List<EnemyBeam>> (host.pool, "pooledObjectList"), b => Assert.True (b.GetComponent<SphereCollider> ().enabled));
 		Do (Drag (ChainOf (3)));
 		Assert.Contains ("label scoreLabel: 30", screen);
 	}
