@@ -88,6 +88,7 @@ public class Beams : MonoBehaviour
 	{
 		// Killing the tween skips OnComplete, so the pool is not reset here, unlike
 		// OnResetPosition.
+		CancelInvoke("OnMove");
 		myTrans.DOKill();
 		myTrans.localPositionX(0);
 		gameObject.SetActive(false);

@@ -32,7 +32,8 @@ public class MyGrid : MonoBehaviour
 						return;
 		
 				// Children are cached only while the list is empty, so children added later are
-				// left out until it is cleared.
+				// left out until it is cleared. Children deleted since are dropped from it.
+				myChildTrans.RemoveAll (my => my == null);
 				if (myChildTrans.Count == 0) {
 						foreach (Transform my in transform) {
 								myChildTrans.Add (my);

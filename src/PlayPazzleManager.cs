@@ -121,6 +121,7 @@ public class PlayPazzleManager : MonoBehaviour
 				playerHP = GameManager.Instance.getMyMaxHP ();
 				playerHPGauge.fillAmount = 1f;
 				scoreLabel.text = "0";
+				comboLabel.text = "0";
 				battlePointLabel.text = GameManager.Instance.getMyPower ().ToString ();
 				firstFlag = true;
 				itemFlag = false;
@@ -385,7 +386,7 @@ public class PlayPazzleManager : MonoBehaviour
 										GameManager.Instance.BeamlineSE ();
 										// Draws a line from the previous member only when a member
 										// already exists, because the index is count - 2.
-										if (!firstFlag)
+										if (targetCount > 1)
 												enemyBeams.OnDrawLine (targetBeams [targetCount - 2], targetBeams [targetCount - 1]);
 								} else {
 										//衝突したオブジェクトのタグに何か入ってるなら
@@ -400,6 +401,8 @@ public class PlayPazzleManager : MonoBehaviour
 														targetColliders.Add (col);
 														enemyBeams.OnShake (number);
 														col.enabled = false;
+														if (targetCount > 1)
+																enemyBeams.OnDrawLine (targetBeams [targetCount - 2], targetBeams [targetCount - 1]);
 														GameManager.Instance.BeamlineSE ();
 												} else {
 														//判定用タグと衝突したタグが一緒ならtargetに送る

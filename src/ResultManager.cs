@@ -115,6 +115,7 @@ public class ResultManager : MonoBehaviour
 				// Moves the remainder smaller than comp. e.g. 450 with comp 200 moves 200 twice
 				// and then 50.
 				ResultCalc (upBP % comp);
+				yield return new WaitForEndOfFrame ();
 
 				ResultEnd ();
 		}

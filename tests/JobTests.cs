@@ -193,6 +193,22 @@ public class JobTests : Play
 	}
 
 	[Fact]
+	public void ALevelUpOnTheLastCountEndsTheResultOnce ()
+	{
+		PlayerPrefs.SetInt ("PrefsMyLevel", 1);
+		PlayerPrefs.SetInt ("PrefsMyPower", 1490);
+		host.Start ();
+		host.game.OnResult (60, 0, 3010);
+		for (int level = 2; level <= 5; level++) {
+			WaitFor ("sprite ok: button", 5);
+			Do ("ok");
+		}
+		WaitFor ("sprite retry: button", 3);
+		Do ("wait 2");
+		Assert.Equal ((5, 4500), (PlayerPrefs.GetInt ("PrefsMyLevel", 0), PlayerPrefs.GetInt ("PrefsMyPower", 0)));
+	}
+
+	[Fact]
 	public void RetryStartsTheSameModeAfreshAndTitleGoesBack ()
 	{
 		RunWithAChain ("endless");
