@@ -67,8 +67,8 @@ public class BeamPool : MonoBehaviour
 						// Every 64th beam spawned is an item. number restarts at 1 in OnDisable.
 						if (number % 64 == 0) {
 							//64本ごとにアイテム設置
-							int ten = UnityEngine.Random.Range (0, 3);
-							pooledObjectList [num + i].OnItemBeam (ten, posiY [pos], items [ten]);
+							int itemType = UnityEngine.Random.Range (0, 3);
+							pooledObjectList [num + i].OnItemBeam (itemType, posiY [pos], items [itemType]);
 						} else {
 							int colorType = UnityEngine.Random.Range (0, maxColor);	//ビームの色判定
 							pooledObjectList [num + i].OnPazzleBeam (colorType, posiY [pos], colors [colorType]);
@@ -134,12 +134,12 @@ public class BeamPool : MonoBehaviour
 	}
 	
 	//指定線を引く
-	public void OnDrawLine (int preview, int next)
+	public void OnDrawLine (int previous, int next)
 	{
-		EnemyBeam preview_obj = pooledObjectList [preview];
+		EnemyBeam previous_obj = pooledObjectList [previous];
 		EnemyBeam next_obj = pooledObjectList [next];
-		if (preview_obj.gameObject.activeSelf) {
-			preview_obj.OnDraw (next_obj.transform.position);
+		if (previous_obj.gameObject.activeSelf) {
+			previous_obj.OnDraw (next_obj.transform.position);
 			next_obj.OnShake ();
 		}
 	}
