@@ -58,10 +58,10 @@ public class BGScroller : MonoBehaviour
 	private void BGMove ()
 	{
 		//背景の位置 = 左方向に作るベクトルの計算 ： TILE_SIZE_X
-		//Repearをつかって0 ～ 最大値まで繰り返す
-		float rePoat = Mathf.Repeat (Time.time * scrollSpeed, tileSizeX);
+		//Repeatをつかって0 ～ 最大値まで繰り返す
+		float offset = Mathf.Repeat (Time.time * scrollSpeed, tileSizeX);
 		
-		myTrans1.position = startPosition1 + Vector3.right * rePoat;	//サイズx分ずらす
-		myTrans2.position = startPosition2 + Vector3.right * rePoat;	//苦し紛れの対処
+		myTrans1.position = startPosition1 + Vector3.right * offset;	//サイズx分ずらす
+		myTrans2.position = startPosition2 + Vector3.right * offset;	//苦し紛れの対処
 	}
 }
