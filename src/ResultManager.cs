@@ -52,7 +52,7 @@ public class ResultManager : MonoBehaviour
 		private int remainBP;
 		private int enoughExp;
 		private int scores;
-		private int comp;
+		private int step;
 
 		private void OnEnable ()
 		{
@@ -83,11 +83,11 @@ public class ResultManager : MonoBehaviour
 				// The amount moved each frame scales with the score, so large totals still count
 				// up quickly. e.g. 5000 points moves 200 a frame.
 				if (score >= 50000) {
-						comp = 2000;
+						step = 2000;
 				} else if (score >= 3000) {
-						comp = 200;
+						step = 200;
 				} else {
-						comp = 10;
+						step = 10;
 				}
 
 
@@ -107,14 +107,14 @@ public class ResultManager : MonoBehaviour
 		{
 				yield return new WaitForSeconds (1.0f);
 
-				while (upBP >= comp) {
-						ResultCalc (comp);
+				while (upBP >= step) {
+						ResultCalc (step);
 						yield return new WaitForEndOfFrame ();
 				}
 
-				// Moves the remainder smaller than comp. e.g. 450 with comp 200 moves 200 twice
+				// Moves the remainder smaller than step. e.g. 450 with step 200 moves 200 twice
 				// and then 50.
-				ResultCalc (upBP % comp);
+				ResultCalc (upBP % step);
 				yield return new WaitForEndOfFrame ();
 
 				ResultEnd ();
@@ -154,12 +154,12 @@ public class ResultManager : MonoBehaviour
 		{
 				yield return new WaitForSeconds (1.0f);
 		
-				while (upBP >= comp) {
-						ResultCalcLevelMAX (comp);
+				while (upBP >= step) {
+						ResultCalcLevelMAX (step);
 						yield return new WaitForEndOfFrame ();
 				}
 		
-				ResultCalcLevelMAX (upBP % comp);
+				ResultCalcLevelMAX (upBP % step);
 				
 				ResultEnd ();
 		}
