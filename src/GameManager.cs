@@ -155,7 +155,6 @@ public class GameManager : SingletonMonoBehaviourFast<GameManager>
 	}
 
 
-	[SerializeField]
 	public enum PlayAudio
 	{
 		home,
